@@ -224,6 +224,13 @@ namespace ArtisanTracker
             return max >= (r.Amount > 0f ? r.Amount : 1f);
         }
 
+        /// <summary>How many of an achievement's requirements are met.</summary>
+        internal static int DoneCount(CraftAch ach)
+        {
+            var totals = TotalsFor(ach);
+            return ach.Reqs.Count(r => Met(totals, r));
+        }
+
         /// <summary>
         /// Every crafting and food achievement the game defines, read from its achievement lists.
         /// </summary>

@@ -67,7 +67,7 @@ namespace ArtisanTracker.Tests
         {
             int from = Output().Length;
             Console.instance.TryRunCommand(line);
-            return Output().Substring(from);
+            return Output().Substring(from).Replace("\r", "");
         }
     }
 }
