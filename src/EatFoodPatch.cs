@@ -5,7 +5,8 @@ namespace ArtisanTracker
 {
     /// <summary>
     /// Patches the player's eat-food method, found by name, so that an open food list refreshes at
-    /// once after a meal. Where the game has no such method, the rest of the plug-in still works.
+    /// once after a meal and a meal that counts shows its notice. Where the game has no such method,
+    /// the rest of the plug-in still works.
     /// </summary>
     internal static class EatFoodPatch
     {
@@ -27,9 +28,9 @@ namespace ArtisanTracker
             }
         }
 
-        private static void Postfix()
+        private static void Postfix(Player __instance, string item)
         {
-            Panel.MarkDirty();
+            CraftPatch.Counted(__instance, "food", item);
         }
     }
 }

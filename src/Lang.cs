@@ -98,6 +98,9 @@ namespace ArtisanTracker
             { "cmd.crafted",         "Crafted" },
             { "cmd.type_contains",   " (type contains '{0}')" },
             { "cmd.more",            "   ... use a type filter to see the rest (e.g. artisan pending Chest)" },
+
+            // Notices
+            { "popup.counts",        "{0} counts for {1}: {2}/{3}" },
         };
 
         /// <summary>
@@ -132,6 +135,8 @@ namespace ArtisanTracker
             { "cmd.crafted",         "Crafteados" },
             { "cmd.type_contains",   " (tipo contiene '{0}')" },
             { "cmd.more",            "   ... usa un filtro de tipo para ver el resto (ej: artisan pending Chest)" },
+
+            { "popup.counts",        "{0} cuenta para {1}: {2}/{3}" },
         };
     }
 }

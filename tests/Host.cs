@@ -61,13 +61,13 @@ namespace ArtisanTracker.Tests
         internal static string Frame(params KeyCode[] keys) { return string.Join("\n", Engine.Frame(keys)); }
 
         /// <summary>What the log, the console and the HUD printed since Start.</summary>
-        internal static string Output() { return _output.ToString(); }
+        internal static string Output() { return _output.ToString().Replace("\r", ""); }
 
         internal static string Run(string line)
         {
             int from = Output().Length;
             Console.instance.TryRunCommand(line);
-            return Output().Substring(from).Replace("\r", "");
+            return Output().Substring(from);
         }
     }
 }
