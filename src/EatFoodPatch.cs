@@ -1,4 +1,3 @@
-using System;
 using HarmonyLib;
 
 namespace ArtisanTracker
@@ -12,20 +11,13 @@ namespace ArtisanTracker
     {
         internal static void TryApply(Harmony harmony)
         {
-            try
+            var method = AccessTools.Method(typeof(Player), "EatFood");
+            if (method == null)
             {
-                var method = AccessTools.Method(typeof(Player), "EatFood");
-                if (method == null)
-                {
-                    ArtisanTrackerPlugin.Warn("Player.EatFood not found: food lists refresh every 1.5 s only.");
-                    return;
-                }
-                harmony.Patch(method, postfix: new HarmonyMethod(typeof(EatFoodPatch), nameof(Postfix)));
+                ArtisanTrackerPlugin.Warn("Player.EatFood not found: food lists refresh every 1.5 s only.");
+                return;
             }
-            catch (Exception e)
-            {
-                ArtisanTrackerPlugin.Warn("Player.EatFood could not be patched: " + e.Message);
-            }
+            harmony.Patch(method, postfix: new HarmonyMethod(typeof(EatFoodPatch), nameof(Postfix)));
         }
 
         private static void Postfix(Player __instance, string item)

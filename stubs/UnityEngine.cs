@@ -56,31 +56,10 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
     }
 
-    public struct Rect
+    public record struct Rect(float x, float y, float width, float height);
+
+    public record struct Color(float r, float g, float b, float a)
     {
-        public float x, y, width, height;
-
-        public Rect(float x, float y, float width, float height)
-        {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
-        }
-    }
-
-    public struct Color
-    {
-        public float r, g, b, a;
-
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
-
         public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
     }
 
