@@ -65,19 +65,13 @@ namespace UnityEngine
 
     public enum HideFlags { None, HideAndDontSave }
 
+    /// <summary>The renderer keeps text only, so a texture holds no pixels.</summary>
     public class Texture2D
     {
-        private readonly Color[] _pixels;
-        private readonly int _width;
         public HideFlags hideFlags;
 
-        public Texture2D(int width, int height)
-        {
-            _width = width;
-            _pixels = new Color[width * height];
-        }
-
-        public void SetPixel(int x, int y, Color color) { _pixels[y * _width + x] = color; }
+        public Texture2D(int width, int height) { }
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply() { }
     }
 
